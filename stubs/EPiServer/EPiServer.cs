@@ -14,7 +14,7 @@ using System.Globalization;
 namespace EPiServer.Core
 {
     public record ContentReference(int ID) { public static readonly ContentReference RootPage = new(1); }
-    public interface IContent { ContentReference ContentLink { get; set; } ContentReference ParentLink { get; set; } string Name { get; } }
+    public interface IContent { ContentReference ContentLink { get; set; } ContentReference ParentLink { get; set; } }
     public class ContentFolder : IContent { public ContentReference ContentLink { get; set; } public ContentReference ParentLink { get; set; } public string Name { get; set; } }
     public class LanguageSelector { public static LanguageSelector MasterLanguage() => new(); }
     public abstract class ContentProvider
