@@ -78,8 +78,8 @@ public class ObnetroDescendentLinksOfRootPage : IReindexInformation
             {
                 // The start page is put first because GetDescendents leaves out the page it starts
                 // from.
-                var contentRefes = new[] { site.StartPage }.Concat(_contentLoader.GetDescendents(site.StartPage));
-                yield return new ReindexTarget { ContentLinks = contentRefes, Languages = languages, SiteDefinition = site };
+                var contentLinks = new[] { site.StartPage }.Concat(_contentLoader.GetDescendents(site.StartPage));
+                yield return new ReindexTarget { ContentLinks = contentLinks, Languages = languages, SiteDefinition = site };
 
             }
             // The asset provider's entry point is added to the ignore set only after the site
